@@ -6,7 +6,7 @@ using UnityEngine.Rendering.Universal;
 /// while the right button is held.
 /// </summary>
 [RequireComponent(typeof(Light2D))]
-public class PlayerFOVLight : MonoBehaviour
+public class PlayerFOVLight : MonoBehaviour, ILightSource
 {
     [SerializeField]
     private Light2D fovLight;
@@ -33,6 +33,7 @@ public class PlayerFOVLight : MonoBehaviour
 
     private Camera mainCamera;
     private float targetAngle;
+    private bool moved;
 
     private void Awake()
     {
@@ -49,6 +50,13 @@ public class PlayerFOVLight : MonoBehaviour
 
         mainCamera = Camera.main;
     }
+
+    public Transform GetTransform() => transform;
+
+    /// <summary>
+    /// A light counts as moving while it is on and its last Update changed its position.
+    /// </summary>
+    public bool IsMoving() => isActive && moved;
 
     public void SetActive(bool active)
     {
@@ -83,12 +91,14 @@ public class PlayerFOVLight : MonoBehaviour
 
     private void Update()
     {
+        Vector3 previousPosition = transform.position;
         if (target != null)
         {
             // The light follows the target's position before the input checks, so it keeps
             // following even without a mouse or camera.
             transform.position = target.position;
         }
+        moved = transform.position != previousPosition;
 
         if (fovLight == null || mainCamera == null || UnityEngine.InputSystem.Mouse.current == null)
         {
