@@ -47,14 +47,12 @@ namespace UnityEngine.InputSystem
         private readonly List<(string part, string key)> bindings = new List<(string, string)>();
         private Vector2 value;
 
-        internal InputAction(string name, string binding)
+        internal InputAction(string binding)
         {
-            this.name = name;
             if (binding != null)
                 bindings.Add((null, Key(binding)));
         }
 
-        public string name { get; }
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
@@ -128,9 +126,12 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputAction> actions = new List<InputAction>();
 
+        /// <summary>
+        /// The name is the asset's; actions are reached through their references here.
+        /// </summary>
         public InputAction AddAction(string name, string binding = null)
         {
-            var action = new InputAction(name, binding);
+            var action = new InputAction(binding);
             actions.Add(action);
             return action;
         }
