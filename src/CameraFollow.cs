@@ -34,9 +34,9 @@ public class CameraFollow : MonoBehaviour
     {
         if (target == null) return;
 
-        // Reads the rigidbody position so the camera tracks physics movement rather than the
-        // transform.
-        Vector3 targetPosition = targetRigidbody != null ? (Vector3)targetRigidbody.position : target.position;
+        // Reads the transform, which the interpolation set in Awake moves smoothly between physics
+        // steps.
+        Vector3 targetPosition = target.position;
         Vector3 desired = new Vector3(targetPosition.x + offset.x, targetPosition.y + offset.y, offset.z);
         Vector3 smoothed = Vector3.SmoothDamp(transform.position, desired, ref velocity, smoothTime);
 

@@ -873,9 +873,8 @@ public class MonsterController : MonoBehaviour
 
                 if (currentState != MonsterState.BlindChasing && !isBlindChaseInitiating)
                 {
-                    // The flag is set here as well as in the coroutine, so UpdateState freezes at
-                    // once and the coroutine guard must not be reached first.
-                    isBlindChaseInitiating = true;
+                    // The coroutine sets the flag before its first wait, so UpdateState freezes at
+                    // once.
                     // Idle has no movement case, so the monster holds its last velocity during the
                     // delay.
                     currentState = MonsterState.Idle;

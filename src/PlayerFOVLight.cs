@@ -105,7 +105,7 @@ public class PlayerFOVLight : MonoBehaviour, ILightSource
             return;
         }
 
-        if (followCursor && followCursorOnRightButton && UnityEngine.InputSystem.Mouse.current.rightButton.isPressed)
+        if (followCursor && (!followCursorOnRightButton || UnityEngine.InputSystem.Mouse.current.rightButton.isPressed))
         {
             Vector2 mousePos = UnityEngine.InputSystem.Mouse.current.position.ReadValue();
             Vector2 direction = mainCamera.ScreenToWorldPoint(mousePos) - transform.position;

@@ -41,6 +41,14 @@ public class PlayerGlowLight2 : MonoBehaviour
         SetLightActive(true);
     }
 
+    private void OnDestroy()
+    {
+        if (toggleLightAction != null)
+        {
+            toggleLightAction.action.performed -= ToggleLight;
+        }
+    }
+
     private void ToggleLight(InputAction.CallbackContext context)
     {
         if (glowLight != null)

@@ -55,7 +55,10 @@ public class ProximityAudioSource : MonoBehaviour
     void Update()
     {
         if (!usePlayerDistance || player == null)
+        {
+            source.volume = maxVolume * (SoundManager.Instance != null ? SoundManager.Instance.masterVolume : 1f);
             return;
+        }
 
         float dist = Vector2.Distance(transform.position, player.position);
         float targetVol = 0f;
@@ -141,7 +144,7 @@ public class ProximityAudioSource : MonoBehaviour
                 break;
 
             if (clip != null)
-                source.PlayOneShot(clip, source.volume);
+                source.PlayOneShot(clip, 1f);
 
             float waitTime = Random.Range(minPeriod, maxPeriod);
             yield return new WaitForSeconds(waitTime);

@@ -14,9 +14,8 @@ public class SettingsManager : MonoBehaviour
     public void FullScreenToggle()
     {
 
-        // The flag starts true and flips on each call, so it can disagree with the actual screen
-        // mode at startup.
-        isFullScreen = !isFullScreen;
+        // Flips the actual screen mode, so a windowed start goes full screen on the first call.
+        isFullScreen = !Screen.fullScreen;
         Screen.fullScreen = isFullScreen;
     }
 

@@ -62,7 +62,8 @@ public class SoundManager : MonoBehaviour
             return;
 
         ambientSource.clip = clip;
-        ambientSource.volume = Mathf.Clamp01(volume) * masterVolume;
+        ambientVolume = Mathf.Clamp01(volume);
+        ambientSource.volume = ambientVolume * masterVolume;
         ambientSource.Play();
     }
 

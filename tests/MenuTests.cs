@@ -63,5 +63,7 @@ public class MenuTests : SceneTest
         sound.PlayAmbient(AudioClip.Create("storm"), 0.8f);
         Assert.True(ambient.isPlaying && ambient.clip.name == "storm");
         Assert.Equal(0.4f, ambient.volume, 4);
+        Run(1);
+        Assert.Equal(0.4f, ambient.volume, 4);
     }
 }

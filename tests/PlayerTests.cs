@@ -129,5 +129,9 @@ public class PlayerTests : SceneTest
         Run(1);
         Assert.False(source.isPlaying);
         Assert.Equal(0f, source.volume);
+
+        door.usePlayerDistance = false;
+        Run(1);
+        Assert.Equal(0.5f, source.volume);
     }
 }

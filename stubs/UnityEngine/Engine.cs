@@ -127,6 +127,8 @@ namespace UnityEngine
         {
             if (component is MonoBehaviour behaviour && behaviour.enabled && component.gameObject.activeSelf && !component.destroyed)
                 behaviour.Send("OnDisable");
+            if (component is MonoBehaviour woken && woken.awake && !component.destroyed)
+                woken.Send("OnDestroy");
             component.gameObject.components.Remove(component);
             component.destroyed = true;
         }

@@ -115,7 +115,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
-        private bool awake;
+        internal bool awake;
         internal bool started;
 
         /// <summary>
