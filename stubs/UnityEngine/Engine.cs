@@ -125,10 +125,13 @@ namespace UnityEngine
 
         private static void Remove(Component component)
         {
-            if (component is MonoBehaviour behaviour && behaviour.enabled && component.gameObject.activeSelf && !component.destroyed)
-                behaviour.Send("OnDisable");
-            if (component is MonoBehaviour woken && woken.awake && !component.destroyed)
-                woken.Send("OnDestroy");
+            if (component is MonoBehaviour behaviour && !component.destroyed)
+            {
+                if (behaviour.enabled && component.gameObject.activeSelf)
+                    behaviour.Send("OnDisable");
+                if (behaviour.awake)
+                    behaviour.Send("OnDestroy");
+            }
             component.gameObject.components.Remove(component);
             component.destroyed = true;
         }
