@@ -23,7 +23,7 @@ public class LightingManager : MonoBehaviour
     /// <summary>
     /// Always returns true, so every position counts as lit.
     /// </summary>
-    public static bool IsPositionInLigth(Vector2 position)
+    public static bool IsPositionInLight(Vector2 position)
     {
         return true;
     }

@@ -867,7 +867,7 @@ public class MonsterController : MonoBehaviour
         {
             // An unlit touch starts a blind chase after blindChaseDelay instead of ending the
             // game.
-            if (!LightingManager.IsPositionInLigth(collision.transform.position))
+            if (!LightingManager.IsPositionInLight(collision.transform.position))
             {
 
 

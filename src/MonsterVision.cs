@@ -91,7 +91,7 @@ public class MonsterVision : MonoBehaviour
 
         // This lighting check runs even when IsInViewCone has already done one in the close
         // radius, so a player outside the close radius still needs light.
-        if (!LightingManager.IsPositionInLigth(player.position))
+        if (!LightingManager.IsPositionInLight(player.position))
             return false;
 
         return true;
@@ -141,7 +141,7 @@ public class MonsterVision : MonoBehaviour
 
         if (dist <= closeVisionRadius)
         {
-            if (LightingManager.IsPositionInLigth(target))
+            if (LightingManager.IsPositionInLight(target))
                 return true;
             else
                 return false;
