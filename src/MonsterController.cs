@@ -311,14 +311,14 @@ public class MonsterController : MonoBehaviour
     {
         if (isBlindChaseInitiating) return;
 
-        bool canSeeVision = vision != null && vision.CanSeePlayer();
+        bool canSeePlayer = vision != null && vision.CanSeePlayer();
 
 
         List<Transform> visibleLights = null;
         bool hasVisibleLights = false;
         // Lights are checked only when the player is not seen, so the player always has priority
         // over lights.
-        if (!canSeeVision && vision != null)
+        if (!canSeePlayer && vision != null)
         {
             visibleLights = vision.GetVisibleMovingLights();
             hasVisibleLights = visibleLights.Count > 0;
@@ -329,7 +329,7 @@ public class MonsterController : MonoBehaviour
         // blindChaseDuration.
         if (currentState == MonsterState.BlindChasing)
         {
-            if (canSeeVision)
+            if (canSeePlayer)
             {
                 // The state here is always BlindChasing, so this check always passes.
                 if (currentState != MonsterState.Dash)
@@ -385,7 +385,7 @@ public class MonsterController : MonoBehaviour
 
         // Seeing the player never cancels a dash; it only updates the last-known position and
         // time.
-        if (canSeeVision)
+        if (canSeePlayer)
         {
             if (currentState != MonsterState.Dash)
             {
