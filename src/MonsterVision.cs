@@ -7,8 +7,8 @@ using UnityEngine;
 /// </summary>
 public class MonsterVision : MonoBehaviour
 {
-    public UnityEngine.LayerMask obstacleMask;
-    public UnityEngine.LayerMask targetMask;
+    public LayerMask obstacleMask;
+    public LayerMask targetMask;
 
     // Statistik
     [Header("Vision Settings")]
@@ -169,8 +169,8 @@ public class MonsterVision : MonoBehaviour
         Vector3 rightDir = Quaternion.Euler(0, 0, -viewAngle / 2f) * forward;
         Vector3 leftDir = Quaternion.Euler(0, 0, viewAngle / 2f) * forward;
 
-        Gizmos.DrawRay(this.visionOrigin.position, rightDir * viewRadius);
-        Gizmos.DrawRay(this.visionOrigin.position, leftDir * viewRadius);
-        Gizmos.DrawWireSphere(this.visionOrigin.position, viewRadius);
+        Gizmos.DrawRay(visionOrigin.position, rightDir * viewRadius);
+        Gizmos.DrawRay(visionOrigin.position, leftDir * viewRadius);
+        Gizmos.DrawWireSphere(visionOrigin.position, viewRadius);
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.Rendering.Universal;
 
 /// <summary>
@@ -100,14 +101,14 @@ public class PlayerFOVLight : MonoBehaviour, ILightSource
         }
         moved = transform.position != previousPosition;
 
-        if (fovLight == null || mainCamera == null || UnityEngine.InputSystem.Mouse.current == null)
+        if (fovLight == null || mainCamera == null || Mouse.current == null)
         {
             return;
         }
 
-        if (followCursor && (!followCursorOnRightButton || UnityEngine.InputSystem.Mouse.current.rightButton.isPressed))
+        if (followCursor && (!followCursorOnRightButton || Mouse.current.rightButton.isPressed))
         {
-            Vector2 mousePos = UnityEngine.InputSystem.Mouse.current.position.ReadValue();
+            Vector2 mousePos = Mouse.current.position.ReadValue();
             Vector2 direction = mainCamera.ScreenToWorldPoint(mousePos) - transform.position;
             // A cursor almost on top of the light gives no usable direction. The whole rotation
             // step is skipped this frame.
